@@ -9,7 +9,7 @@ namespace UABEANext4.Tests;
 public class JobTests
 {
     [AvaloniaFact]
-    public async Task WindowHasTheFourToolsAndTheThemesDrawControls()
+    public async Task WindowHasTheFourToolsThatToggleAndTheThemesDrawControls()
     {
         var vm = await Start();
         Assert.Equal(new[] { "Hierarchy", "Inspector", "Previewer", "Workspace Explorer" }, ToolTitles(vm.Layout).Order());
@@ -18,6 +18,10 @@ public class JobTests
         App.MainWindow.UpdateLayout();
         Assert.Equal(new[] { "PART_HeaderPresenter", "PART_ContentPresenter" }, headered.GetVisualDescendants().OfType<ContentPresenter>().Select(p => p.Name));
         Assert.IsType<Avalonia.Controls.Shapes.Rectangle>(slider.GetVisualDescendants().OfType<Thumb>().Single().GetVisualChildren().Single());
+        vm.DockHierarchyVisible = false;
+        Assert.DoesNotContain("Hierarchy", ToolTitles(vm.Layout));
+        vm.DockHierarchyVisible = true;
+        Assert.Contains("Hierarchy", ToolTitles(vm.Layout));
     }
 
     [Fact]
@@ -33,7 +37,7 @@ public class JobTests
     }
 
     [AvaloniaFact]
-    public async Task OpenRefusesNonAssetFilesAndOpenFolderSkipsThem()
+    public async Task OpenRefusesNonAssetFilesWithAMessageAndOpenFolderSkipsThem()
     {
         var vm = await Start();
         var open = vm.OpenFiles(new[] { Data("level/notes.txt"), Sample });
@@ -42,12 +46,7 @@ public class JobTests
         await open;
         await vm.OpenFolder(Data("level"));
         Assert.Equal(new[] { "sample.assets", "level1.assets" }, vm.Workspace.RootItems.Select(i => i.Name));
-    }
 
-    [AvaloniaFact]
-    public async Task CustomMessageBoxButtonsReturnTheirOwnResult()
-    {
-        await Start();
         var result = MessageBoxUtil.ShowDialog("t", "m", MessageBoxType.Custom, "First", "Second", "Third");
         Dialog<MessageBoxViewModel>();
         var buttons = App.MainWindow!.OwnedWindows[0].GetVisualDescendants().OfType<Button>();
@@ -81,16 +80,6 @@ public class JobTests
         var root = ((List<AssetDataTreeRow>)App.MainWindow.GetVisualDescendants().OfType<AssetDataTreeView>().Single().ItemsSource!)[0];
         Assert.Equal("Texture2D, Checker, 100|m_Width: 4|image data (TypelessData): 64 bytes|path: ",
             $"{root.Text}|{root.Children[1].Text}|{root.Children[7].Text}|{root.Children[8].Children[2].Text}");
-    }
-
-    [AvaloniaFact]
-    public async Task ToolToggleRemovesAndRestoresTheTool()
-    {
-        var vm = await Start();
-        vm.DockHierarchyVisible = false;
-        Assert.DoesNotContain("Hierarchy", ToolTitles(vm.Layout));
-        vm.DockHierarchyVisible = true;
-        Assert.Contains("Hierarchy", ToolTitles(vm.Layout));
     }
 
     [AvaloniaFact]

@@ -27,7 +27,7 @@ public record ScriptInfo(int FileIndex, long PathId);
 public class AssetExternal
 {
     public string OriginalPathName = "", PathName = "";
-    public Guid Guid;
+    public byte[] Guid = new byte[16];
     public int Type;
 }
 
@@ -109,7 +109,7 @@ public class SerializedFile
         _externalsStart = _p;
         count = I32();
         for (int i = 0; i < count; i++)
-            Externals.Add(new AssetExternal { OriginalPathName = CString(), Guid = new Guid(Take(16)), Type = I32(), PathName = CString() });
+            Externals.Add(new AssetExternal { OriginalPathName = CString(), Guid = Take(16), Type = I32(), PathName = CString() });
         _externalsEnd = _p;
     }
 
@@ -175,7 +175,7 @@ public class SerializedFile
         foreach (var e in Externals)
         {
             w.Write(Encoding.UTF8.GetBytes(e.OriginalPathName + "\0"));
-            w.Write(e.Guid.ToByteArray());
+            w.Write(e.Guid);
             w.Write(e.Type);
             w.Write(Encoding.UTF8.GetBytes(e.PathName + "\0"));
         }

@@ -55,7 +55,7 @@ public partial class TypeTreeInfo(SerializedFile f) : ObservableObject
 public partial class ExternalsInfo(WorkspaceItem item) : ObservableObject
 {
     private List<AssetExternal> Externals => item.File.Externals;
-    public List<string> ExternalsDisplay => Externals.Select(e => $"{e.PathName} (type {e.Type}) {e.Guid:N}").ToList();
+    public List<string> ExternalsDisplay => Externals.Select(e => $"{e.PathName} (type {e.Type}) {Convert.ToHexString(e.Guid)}").ToList();
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(IsAssetSelected), nameof(CanSelectedAssetMoveUp), nameof(CanSelectedAssetMoveDown))]
     private int _selectedExternIndex = -1;

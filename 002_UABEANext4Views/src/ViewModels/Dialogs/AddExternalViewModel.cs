@@ -24,7 +24,7 @@ public partial class AddExternalViewModel : DialogViewModelBase<AssetExternal>
     {
         if (external == null)
             return;
-        (FileName, OriginalFileName, ExternalType, GuidString) = (external.PathName, external.OriginalPathName, external.Type, external.Guid.ToString("N"));
+        (FileName, OriginalFileName, ExternalType, GuidString) = (external.PathName, external.OriginalPathName, external.Type, Convert.ToHexString(external.Guid));
     }
 
     public void BtnOk_Click()
@@ -37,7 +37,7 @@ public partial class AddExternalViewModel : DialogViewModelBase<AssetExternal>
             PathName = FileName,
             OriginalPathName = HasOriginalName ? OriginalFileName : "",
             Type = ExternalType,
-            Guid = HasGuid ? Guid.ParseExact(GuidString, "N") : Guid.Empty,
+            Guid = HasGuid ? Convert.FromHexString(GuidString) : new byte[16],
         });
     }
 
