@@ -105,12 +105,18 @@ public partial class ThemeStyleBuilder
                 new ItemsControl
                 {
                     [DockPanel.DockProperty] = Avalonia.Controls.Dock.Bottom,
-                    [!ItemsControl.ItemsSourceProperty] = From(DataValidationErrors.ErrorsProperty),
+                    [!ItemsControl.ItemsSourceProperty] = OwnerErrors("Errors"),
                     [!ItemsControl.ItemTemplateProperty] = From(DataValidationErrors.ErrorTemplateProperty),
-                    [!Visual.IsVisibleProperty] = From(DataValidationErrors.HasErrorsProperty),
+                    [!Visual.IsVisibleProperty] = OwnerErrors("HasErrors"),
                 },
                 Named(sp, "PART_ContentPresenter", new ContentPresenter { [!ContentPresenter.ContentProperty] = From(ContentControl.ContentProperty) }),
             },
+        };
+
+        private static Binding OwnerErrors(string property) => new($"Owner.(DataValidationErrors.{property})")
+        {
+            RelativeSource = new RelativeSource(RelativeSourceMode.TemplatedParent),
+            TypeResolver = (_, _) => typeof(DataValidationErrors),
         };
 
         public static object Build_2(IServiceProvider sp) => new TextBlock { Foreground = Brushes.Red, [!TextBlock.TextProperty] = new Binding() };

@@ -13,15 +13,8 @@ public interface IUavPluginOption
 
 public static class PluginLoader
 {
-    public static List<IUavPluginOption> Load(string folder)
-    {
-        var options = new List<IUavPluginOption>();
-        if (!Directory.Exists(folder))
-            return options;
-        foreach (var dll in Directory.GetFiles(folder, "*.dll"))
-            options.AddRange(Assembly.LoadFrom(dll).GetTypes()
-                .Where(t => typeof(IUavPluginOption).IsAssignableFrom(t) && t is { IsAbstract: false, IsInterface: false })
-                .Select(t => (IUavPluginOption)Activator.CreateInstance(t)!));
-        return options;
-    }
+    public static List<IUavPluginOption> Load(string folder) => !Directory.Exists(folder) ? new() :
+        Directory.GetFiles(folder, "*.dll").SelectMany(dll => Assembly.LoadFrom(dll).GetTypes())
+            .Where(t => typeof(IUavPluginOption).IsAssignableFrom(t) && t is { IsAbstract: false, IsInterface: false })
+            .Select(t => (IUavPluginOption)Activator.CreateInstance(t)!).ToList();
 }

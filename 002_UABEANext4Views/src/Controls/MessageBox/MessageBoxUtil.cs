@@ -4,7 +4,7 @@ namespace UABEANext4.Controls.MessageBox;
 
 public static class MessageBoxUtil
 {
-    public static async Task<MessageBoxResult> ShowDialog(string title, string text, MessageBoxType type = MessageBoxType.OK,
+    public static Task<MessageBoxResult> ShowDialog(string title, string text, MessageBoxType type = MessageBoxType.OK,
         string a = "", string b = "", string c = "") =>
-        await DialogHost.Show(new MessageBoxViewModel(title, text, type, a, b, c));
+        DialogHost.Show(new MessageBoxViewModel(title, text, type, a, b, c));
 }
