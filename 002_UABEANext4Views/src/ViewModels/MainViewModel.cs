@@ -71,7 +71,10 @@ public partial class MainViewModel : ObservableObject
     }
 
     private static Tool MakeTool(string title, object vm) =>
-        new() { Title = title, Content = ViewLocator.Create(vm) };
+        new() { Title = title, Content = View(vm) };
+
+    /// <summary>A new view each time the dock builds the content.</summary>
+    private static Func<IServiceProvider, object> View(object vm) => _ => ViewLocator.Create(vm);
 
     private ProportionalDock Column(double proportion, Tool top, Tool bottom) => new()
     {
@@ -81,7 +84,7 @@ public partial class MainViewModel : ObservableObject
     };
 
     private ToolDock Home(Tool tool) =>
-        _toolHomes[tool] = new ToolDock { VisibleDockables = _factory.CreateList<IDockable>(tool), ActiveDockable = tool };
+        _toolHomes[tool] = new ToolDock { VisibleDockables = _factory.CreateList<IDockable>(tool), ActiveDockable = tool, IsCollapsable = false };
 
     public AssetDocumentViewModel? ActiveDocument => _documents.ActiveDockable?.Context as AssetDocumentViewModel;
 
@@ -94,7 +97,7 @@ public partial class MainViewModel : ObservableObject
             return;
         }
         var vm = new AssetDocumentViewModel(item, filter, LoadContainers);
-        var doc = new Document { Id = item.Name, Title = item.Name, Content = ViewLocator.Create(vm), Context = vm };
+        var doc = new Document { Title = item.Name, Content = View(vm), Context = vm };
         _factory.AddDockable(_documents, doc);
         _factory.SetActiveDockable(doc);
     }
