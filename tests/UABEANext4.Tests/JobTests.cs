@@ -194,13 +194,13 @@ public class JobTests
     [AvaloniaFact]
     public async Task OptionsAreSavedAndAppliedAtStart()
     {
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateTempSubdirectory().FullName);
         var showing = (await Start()).ShowOptionsDialog();
         Dialog<OptionsViewModel>().LoadContainers = Dialog<OptionsViewModel>().SortAlphabetically = true;
         Dialog<OptionsViewModel>().BtnOk_Click();
         await showing;
         var vm = await Start();
         Assert.True(vm.LoadContainers && vm.HierarchyTool.SortAlphabetically);
+        File.Delete(Settings.FilePath);
     }
 
     [AvaloniaFact]
