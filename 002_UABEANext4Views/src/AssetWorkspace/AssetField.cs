@@ -9,7 +9,6 @@ public class AssetField
     /// <summary>A number, bool, string or byte[]; null for composites and arrays.</summary>
     public object? Value;
     public List<AssetField> Children = new();
-    public bool IsArray;
 
     public AssetField? this[string name] => Children.FirstOrDefault(c => c.Name == name);
     public long AsLong => Convert.ToInt64(Value);
@@ -41,7 +40,6 @@ public class AssetField
             }
             else
             {
-                f.IsArray = true;
                 for (int i = 0; i < count; i++)
                 {
                     var item = Read(elem, d, ref p);

@@ -12,7 +12,8 @@ public class MeshData
 
     public static MeshData? FromAsset(AssetInst asset)
     {
-        var vertexData = asset.GetBaseField()?["m_VertexData"];
+        var mesh = asset.GetBaseField();
+        var vertexData = mesh?["m_VertexData"];
         if (asset.ClassId != 43 || vertexData == null)
             return null;
         var channels = vertexData["m_Channels"]!.Children;
@@ -28,8 +29,8 @@ public class MeshData
             var s = bytes.AsSpan(i * stride + offset);
             return new Vector3(BinaryPrimitives.ReadSingleLittleEndian(s), BinaryPrimitives.ReadSingleLittleEndian(s[4..]), BinaryPrimitives.ReadSingleLittleEndian(s[8..]));
         }).ToArray();
-        var indexBytes = asset.GetBaseField()!["m_IndexBuffer"]!.AsBytes;
-        int[] indices = asset.GetBaseField()!["m_IndexFormat"]?.AsLong == 1
+        var indexBytes = mesh!["m_IndexBuffer"]!.AsBytes;
+        int[] indices = mesh["m_IndexFormat"]?.AsLong == 1
             ? Enumerable.Range(0, indexBytes.Length / 4).Select(i => (int)BinaryPrimitives.ReadUInt32LittleEndian(indexBytes.AsSpan(i * 4))).ToArray()
             : Enumerable.Range(0, indexBytes.Length / 2).Select(i => (int)BinaryPrimitives.ReadUInt16LittleEndian(indexBytes.AsSpan(i * 2))).ToArray();
         return new MeshData { Vertices = vertices, Indices = indices };

@@ -1,4 +1,3 @@
-using System.Collections.ObjectModel;
 using Avalonia.Controls.Documents;
 using Avalonia.Media;
 using CommunityToolkit.Mvvm.ComponentModel;
