@@ -26,20 +26,19 @@ public class PreviewerTemplateSelector : Avalonia.Controls.Templates.IDataTempla
         if (param == null)
             throw new ArgumentNullException(nameof(param));
 
-        string? paramString = param.ToString();
-        if (paramString == null)
+        string? templateName = param.ToString();
+        if (templateName == null)
             throw new ArgumentNullException(nameof(param));
 
-        string clipboardName = paramString;
         // Keys are the x:Key names in the XAML (Image, Text, Mesh), so the enum value's ToString()
         // must equal one of them; an unmatched name throws KeyNotFoundException.
-        return AvailableTemplates[clipboardName].Build(param);
+        return AvailableTemplates[templateName].Build(param);
     }
 
     public bool Match(object? data)
     {
-        string? clipboardName = data?.ToString();
+        string? templateName = data?.ToString();
         // Build relies on this check, so only known preview kinds with a matching key reach it.
-        return data is PreviewerToolPreviewType && !string.IsNullOrEmpty(clipboardName) && AvailableTemplates.ContainsKey(clipboardName);
+        return data is PreviewerToolPreviewType && !string.IsNullOrEmpty(templateName) && AvailableTemplates.ContainsKey(templateName);
     }
 }
