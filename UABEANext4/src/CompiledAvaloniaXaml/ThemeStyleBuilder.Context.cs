@@ -66,7 +66,7 @@ public partial class ThemeStyleBuilder
 
     public static class HeaderedThemeTemplates
     {
-        public static object Build_1(IServiceProvider sp) => new Border
+        public static object BuildControlTemplate(IServiceProvider sp) => new Border
         {
             [!Border.BackgroundProperty] = From(TemplatedControl.BackgroundProperty),
             [!Border.BorderBrushProperty] = From(TemplatedControl.BorderBrushProperty),
@@ -92,13 +92,13 @@ public partial class ThemeStyleBuilder
 
     public static class SliderThumbTemplates
     {
-        public static object Build_1(IServiceProvider sp) =>
+        public static object BuildControlTemplate(IServiceProvider sp) =>
             new Rectangle { Width = 10, Height = 18, RadiusX = 3, RadiusY = 3, Fill = Brushes.SteelBlue };
     }
 
     public static class DataValidationTemplates
     {
-        public static object Build_1(IServiceProvider sp) => new DockPanel
+        public static object BuildControlTemplate(IServiceProvider sp) => new DockPanel
         {
             Children =
             {
@@ -119,6 +119,6 @@ public partial class ThemeStyleBuilder
             TypeResolver = (_, _) => typeof(DataValidationErrors),
         };
 
-        public static object Build_2(IServiceProvider sp) => new TextBlock { Foreground = Brushes.Red, [!TextBlock.TextProperty] = new Binding() };
+        public static object BuildErrorTemplate(IServiceProvider sp) => new TextBlock { Foreground = Brushes.Red, [!TextBlock.TextProperty] = new Binding() };
     }
 }

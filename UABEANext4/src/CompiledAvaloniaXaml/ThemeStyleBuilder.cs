@@ -30,7 +30,7 @@ namespace CompiledAvaloniaXaml {
             AddSetter(headeredStyle, TemplatedControl.PaddingProperty, new Thickness(4d, 4d, 4d, 4d));
             AddSetter(headeredStyle, Layoutable.MarginProperty, new Thickness(1d, 1d, 1d, 1d));
             AddSetter(headeredStyle, ContentControl.HorizontalContentAlignmentProperty, HorizontalAlignment.Stretch);
-            AddControlTemplateSetter(context, headeredStyle, &HeaderedThemeTemplates.Build_1);
+            AddControlTemplateSetter(context, headeredStyle, &HeaderedThemeTemplates.BuildControlTemplate);
             EndStyle(context, styles, headeredStyle);
 
             Finish(context);
@@ -110,7 +110,7 @@ namespace CompiledAvaloniaXaml {
                 Selectors.Name(Selectors.OfType(Selectors.Template(Selectors.Class(Selectors.OfType(null, typeof(Slider)), ":horizontal")), typeof(Thumb)), "thumb"),
                 Selectors.Name(Selectors.OfType(Selectors.Template(Selectors.Class(Selectors.OfType(null, typeof(Slider)), ":vertical")), typeof(Thumb)), "thumb")
             }));
-            AddControlTemplateSetter(context, thumbStyle, &SliderThumbTemplates.Build_1);
+            AddControlTemplateSetter(context, thumbStyle, &SliderThumbTemplates.BuildControlTemplate);
             EndStyle(context, styles, thumbStyle);
 
             Finish(context);
@@ -126,7 +126,7 @@ namespace CompiledAvaloniaXaml {
             XamlIlContext.Context<Styles> context = CreateContext(serviceProvider, DataValidationThemeClosure.Singleton, "avares://UABEANext4/Themes/DataValidationStyle.axaml", styles);
 
             Style validationStyle = BeginStyle(context, Selectors.OfType(null, typeof(DataValidationErrors)));
-            AddControlTemplateSetter(context, validationStyle, &DataValidationTemplates.Build_1);
+            AddControlTemplateSetter(context, validationStyle, &DataValidationTemplates.BuildControlTemplate);
 
             Setter errorTemplateSetter = new Setter();
             context.PushParent(errorTemplateSetter);
@@ -137,7 +137,7 @@ namespace CompiledAvaloniaXaml {
             // As with the control template, the error template's controls are built later through
             // this factory, once for each error shown, with object as the data type so any error
             // value fits.
-            errorTemplate.Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)(&DataValidationTemplates.Build_2), context);
+            errorTemplate.Content = XamlIlRuntimeHelpers.DeferredTransformationFactoryV3<Control>((nint)(delegate*<IServiceProvider, object>)(&DataValidationTemplates.BuildErrorTemplate), context);
             // The template is popped before the setter and the setter before the style, mirroring
             // the push order so the parent stack unwinds exactly.
             context.PopParent();
