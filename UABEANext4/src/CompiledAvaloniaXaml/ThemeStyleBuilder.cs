@@ -17,7 +17,7 @@ namespace CompiledAvaloniaXaml {
     public partial class ThemeStyleBuilder {
         public static unsafe void PopulateHeaderedTheme(IServiceProvider serviceProvider, Styles styles) {
             XamlIlContext.Context<Styles> context = CreateContext(serviceProvider, HeaderedThemeClosure.Singleton, "avares://UABEANext4/Themes/HeaderedContentControlTheme.axaml", styles);
-            ((IDictionary<object, object>)styles.Resources).Add("GroupBoxHeaderThemePadding", new Thickness(4d, 4d, 4d, 4d));
+            styles.Resources.Add("GroupBoxHeaderThemePadding", new Thickness(4d, 4d, 4d, 4d));
 
             // Dynamic resource setters below resolve their keys at run time, so an absent theme
             // key leaves the property unset instead of failing here.
