@@ -99,7 +99,7 @@ public class JobTests
         preview.Preview(Asset(vm, "World"));
         Assert.Null(preview.ActivePreviewType);
         var checker = Asset(vm, "Checker");
-        checker.Item.File.Bytes[6240 + checker.Info.ByteStart + 24] = 99; // m_TextureFormat
+        checker.Item.File.Bytes[checker.Item.File.DataOffset + checker.Info.ByteStart + 24] = 99; // m_TextureFormat
         preview.Preview(checker);
         Assert.Null(preview.ActivePreviewType);
     }
