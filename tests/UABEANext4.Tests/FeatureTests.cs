@@ -6,7 +6,7 @@ using UABEANext4.Logic;
 
 namespace UABEANext4.Tests;
 
-public class JobTests
+public class FeatureTests
 {
     [AvaloniaFact]
     public async Task WindowHasTheFourToolsThatToggleAndTheThemesDrawControls()
